@@ -43,7 +43,7 @@ namespace AppTraffMonLite
             IpHlpApidotnet.AppSettings.Default.Load();
             IpHlpApidotnet.AppSettings.Default.KeyName = "AppTrafficMonitorLite";
             string pathToContentRoot = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
-            string path = pathToContentRoot + @"\log4net.config";
+            string path = System.IO.Path.Combine(pathToContentRoot, "log4net.config");
             log4net.Config.DOMConfigurator.Configure(new FileInfo(path));
             
             m_AddNewItemApp = new AddNewItemApp(this.AddItemApp);
@@ -69,8 +69,8 @@ namespace AppTraffMonLite
  
             ChangeWindowHeight();
             conns = new ConnectionsWatcher();
-            conns.Refresh(IpHlpApidotnet.Protocol.TCP);
             SetOptions();
+            conns.Refresh(IpHlpApidotnet.Protocol.TCP);
             conns.Timer.Elapsed += new System.Timers.ElapsedEventHandler(this.Timer_Elapsed);
             details.ConnectionsWatcher = conns;
 

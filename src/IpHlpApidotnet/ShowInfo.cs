@@ -1,0 +1,9 @@
+namespace IpHlpApidotnet
+{
+    public enum ShowInfo
+    {
+        Traffic,
+        Costs,
+        Speed
+    }
+}

@@ -143,14 +143,12 @@ namespace AppTraffMonLite
             this.chkUseProxy.Text = "Use proxy (one a line):";
             this.txtProxies.Location = new System.Drawing.Point(200, 124);
             this.txtProxies.Multiline = true;
-            this.txtProxies.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.txtProxies.Size = new System.Drawing.Size(260, 60);
             this.lblMonitored.AutoSize = true;
             this.lblMonitored.Location = new System.Drawing.Point(12, 194);
             this.lblMonitored.Text = "Monitored applications:";
             this.txtMonitored.Location = new System.Drawing.Point(200, 192);
             this.txtMonitored.Multiline = true;
-            this.txtMonitored.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.txtMonitored.Size = new System.Drawing.Size(260, 60);
             this.btnStatusBarColor.Location = new System.Drawing.Point(12, 262);
             this.btnStatusBarColor.Size = new System.Drawing.Size(108, 23);
@@ -209,10 +207,7 @@ namespace AppTraffMonLite
             this.btnOK,
             this.btnCancel});
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
             this.Name = "OptionsDialog";
-            this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Options";
             this.ResumeLayout(false);

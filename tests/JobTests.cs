@@ -99,6 +99,7 @@ public class JobTests
             saved.Load();
             Assert.Equal(new[] { "curl" }, saved.MonitoredApplicationsList);
             details.UncheckAll();
+            Assert.Equal(-1, window.IndexOf("Curl"));
             Assert.Equal(new[] { "curl" }, AppSettings.Default.MonitoredApplicationsList);
             details.Close();
             Assert.False(details.Visible || details.IsDisposed);

@@ -120,7 +120,10 @@ namespace AppTraffMonLite
                     double val = 0;
                     if(details.ListView.Items[e.Index].Tag!=null)
                         val = (double)details.ListView.Items[e.Index].Tag;
-                    this.Add(details.ListView.Items[e.Index].Text, val);
+                    if (e.NewValue == CheckState.Checked)
+                        this.Add(details.ListView.Items[e.Index].Text, val);
+                    else
+                        this.listView.Items.RemoveAt(this.IndexOf(details.ListView.Items[e.Index].Text));
                 }
             }
             catch { }
@@ -408,7 +411,7 @@ namespace AppTraffMonLite
 
         private void toTaskbarToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (details == null || details.Disposing)
+            if (details == null || details.IsDisposed)
                 details = new DetailsWindow();
             details.Show();
             details.WindowState = System.Windows.Forms.FormWindowState.Normal;

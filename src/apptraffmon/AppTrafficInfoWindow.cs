@@ -334,7 +334,7 @@ namespace AppTraffMonLite
         {
             for (int i = 0; i < this.listView.Items.Count; i++)
             {
-                string ind=(string)this.listView.Items[i].Text;
+                string ind=this.listView.Items[i].Text;
                 if (ind.Trim().ToLower().StartsWith(Item.ToLower()))
                     return i;
             }
@@ -348,8 +348,8 @@ namespace AppTraffMonLite
                 int ind = this.IndexOf(Item);
                 if (ind > -1)
                 {
-                    (this.listView.Items[ind] as ListViewItem).SubItems[1].Text = this.ConvertProcessInfoToStr(value);
-                    (this.listView.Items[ind] as ListViewItem).Tag = value;
+                    this.listView.Items[ind].SubItems[1].Text = this.ConvertProcessInfoToStr(value);
+                    this.listView.Items[ind].Tag = value;
                     this.ResortItems();
                 }
             }
@@ -359,9 +359,9 @@ namespace AppTraffMonLite
         {
             for (int i = 0; i < this.listView.Items.Count - 1; i++)
             {
-                if ((double)(this.listView.Items[i] as ListViewItem).Tag < (double)(this.listView.Items[i + 1] as ListViewItem).Tag)
+                if ((double)this.listView.Items[i].Tag < (double)this.listView.Items[i + 1].Tag)
                 {
-                    ListViewItem item=this.listView.Items[i + 1] as ListViewItem;
+                    ListViewItem item=this.listView.Items[i + 1];
                     this.listView.Items.RemoveAt(i + 1);
                     this.listView.Items.Insert(i, item);
                 }
@@ -385,8 +385,8 @@ namespace AppTraffMonLite
             }
             else
             {
-                (this.listView.Items[ind] as ListViewItem).SubItems[1].Text = ConvertProcessInfoToStr(Value);
-                (this.listView.Items[ind] as ListViewItem).Tag = Value;
+                this.listView.Items[ind].SubItems[1].Text = ConvertProcessInfoToStr(Value);
+                this.listView.Items[ind].Tag = Value;
             }
             this.ResortItems();
         }

@@ -334,8 +334,8 @@ namespace AppTraffMonLite
         {
             for (int i = 0; i < this.listView.Items.Count; i++)
             {
-                string ind=this.listView.Items[i].Text;
-                if (ind.Trim().ToLower().StartsWith(Item.ToLower()))
+                string text=this.listView.Items[i].Text;
+                if (text.Trim().ToLower().StartsWith(Item.ToLower()))
                     return i;
             }
             return -1;

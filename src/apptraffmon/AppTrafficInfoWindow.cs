@@ -221,8 +221,7 @@ namespace AppTraffMonLite
                 item.SubItems.Add(Utils.TrafficToStr(conn.DownloadedUseful, conn.DownloadedReal));
                 item.SubItems.Add(conn.DownloadingSpeed);
                 double val = GetProcessInfoValue(conn);
-                string strVal = ConvertProcessInfoToStr(val);
-                item.SubItems.Add(strVal);
+                item.SubItems.Add(ConvertProcessInfoToStr(val));
                 item.Tag = val;
             }
             catch { }
@@ -275,15 +274,13 @@ namespace AppTraffMonLite
         {  
             try
             {
-                ListViewItem item = null;
-                item = details.ListView.Items[Position];
+                ListViewItem item = details.ListView.Items[Position];
                 item.Tag = conn.DownloadedCosts;
                 item.SubItems[this.details.colProcessProc.Index].Text = conn.ProcessName;
                 item.SubItems[this.details.colDownloadedProc.Index].Text = Utils.TrafficToStr(conn.DownloadedUseful, conn.DownloadedReal);
                 item.SubItems[this.details.colDownloadingSpeed.Index].Text = conn.DownloadingSpeed;
                 item.SubItems[this.details.colDownloadedCost.Index].Text = conn.DownloadedCosts.ToString("C");
-                double val = this.GetTotalInfo();
-                this.TotalSum = ConvertProcessInfoToStr(val);
+                this.TotalSum = ConvertProcessInfoToStr(this.GetTotalInfo());
                 this[conn.ProcessName]=GetProcessInfoValue(conn);
             }
             catch { }

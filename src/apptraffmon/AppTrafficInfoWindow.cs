@@ -95,7 +95,6 @@ namespace AppTraffMonLite
             conns.ShowOnlyCurrentUserProcesses = AppSettings.Default.ShowOnlyCurrentUserProcesses;
             conns.DownloadPricePerMegabyte = AppSettings.Default.PricePerMegabyte;
             conns.UseProxy = AppSettings.Default.UseProxy;
-            conns.ProcessesListRefreshInterval = AppSettings.Default.ProcessesListRefreshInterval;
 
             conns.ProxiesList.Clear();
             conns.ProxiesList.InsertRange(0, AppSettings.Default.ProxiesList);
